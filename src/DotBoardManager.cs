@@ -67,6 +67,7 @@ public class DotBoardManager : MonoBehaviour
     string lastHintWord = string.Empty;
     int hintLength = 2;
     bool hintRuns;
+    float puzzleStartTime;
 
     void Start()
     {
@@ -126,6 +127,7 @@ public class DotBoardManager : MonoBehaviour
     public void Restart()
     {
         foundWords.Clear();
+        puzzleStartTime = Time.time;
         //remove existing dots
         if (dots != null)
         {
@@ -512,6 +514,8 @@ public class DotBoardManager : MonoBehaviour
         selectChain.Clear();
         waitForGravity = true;
         Callback.Trigger(onRemoveRoutineDone);
+        if (foundWords.Count == model.GetWords().Length)
+            GameModel.Instance.WonCurrent(Time.time - puzzleStartTime, boardWidth, false);
     }
 
     private void FillWordContainers(string hintword = null, int hintlegth = 2)

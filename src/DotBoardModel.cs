@@ -152,8 +152,8 @@ public class DotBoardModel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This follows the first horizontal or vertical neighbour that matches and never backtracks,
-	/// so a word whose path needs a different branch is missed.
+	/// This follows each horizontal or vertical neighbour that matches; when the rest of the word
+	/// can't be found from it, the cell is given back and the next neighbour is tried.
 	/// </summary>
 	private bool ScanWord(string word, int ind, int sx, int sy, KeyValuePair<int, int>[] coords){
 		if (ind == word.Length) {
@@ -167,7 +167,10 @@ public class DotBoardModel : MonoBehaviour {
 			if (searchGrid [x, sy] == word [ind]) {
 				searchGrid [x, sy] = '0';
 				coords[ind] = (new KeyValuePair<int, int>(x, sy));
-				return ScanWord (word, ind + 1, x, sy, coords);
+				if (ScanWord (word, ind + 1, x, sy, coords)) {
+					return true;
+				}
+				searchGrid [x, sy] = word [ind];
 			}
 		}
 		for (int y = sy - 1; y < (sy +2); y++) {
@@ -177,7 +180,10 @@ public class DotBoardModel : MonoBehaviour {
 			if (searchGrid [sx, y] == word [ind]) {
 				searchGrid [sx, y] = '0';
 				coords[ind] = (new KeyValuePair<int, int>(sx, y));
-				return ScanWord (word, ind + 1, sx, y, coords);
+				if (ScanWord (word, ind + 1, sx, y, coords)) {
+					return true;
+				}
+				searchGrid [sx, y] = word [ind];
 			}
 		}
 		return false;

@@ -206,6 +206,9 @@ public class GameModel : MonoBehaviour {
             int seconds10 = Mathf.RoundToInt(wonTime * 10);
             if (prevTime == 0 || seconds10 < prevTime) //save top score
                 PlayerPrefs.SetInt(key, seconds10);
+            // The first win of a level can bring the category's count to the number that unlocks the next one.
+            if (prevTime == 0 && nextUnlock > 0 && CountCompleted(puzzleCategory, puzzleList) == nextUnlock)
+                selectUnlockedCategory = true;
             //count total number of letters
             int count = 0;
             for (int i = 0; i < puzzleList[puzzleIndex].text.Length; i++)
@@ -327,7 +330,7 @@ public class GameModel : MonoBehaviour {
             {
                 //calculate how many to give
                 int count = Mathf.RoundToInt((timeNow - lastHintUse) / HINT_REPLENISH_INTERVAL);
-                lastHintUse += HINT_REPLENISH_INTERVAL;
+                lastHintUse += count * HINT_REPLENISH_INTERVAL;
 
                 // This clamps to HINT_MAX; once the count is full, the first branch stops firing.
                 if (hintCount + count >= HINT_MAX)

@@ -54,12 +54,13 @@ public sealed class Game : IDisposable
         Engine.Boot();
     }
 
-    /// <summary>Runs the commands and gives back what the game printed meanwhile.</summary>
+    /// <summary>Runs the commands and gives back what the game printed since the last call.</summary>
     public string Do(params string[] commands)
     {
-        output.GetStringBuilder().Clear();
         foreach (var command in commands) Player.Run(command);
-        return output.ToString();
+        string printed = output.ToString();
+        output.GetStringBuilder().Clear();
+        return printed;
     }
 
     public string Show()

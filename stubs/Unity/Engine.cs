@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameTime = 1f / 30;
+        const float FrameTime = 1f / 30;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static bool building;

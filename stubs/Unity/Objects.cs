@@ -40,7 +40,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o)
         {
-            Engine.DestroyTree(o as GameObject ?? ((Component)o).gameObject);
+            Engine.DestroyTree((GameObject)o);
         }
 
         public static void DontDestroyOnLoad(Object o)
