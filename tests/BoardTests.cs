@@ -98,7 +98,7 @@ public class BoardTests
         using (var game = new Game())
         {
             game.Do("scene Main");
-            GameModel.Instance.dotLayoutLoad = "CAT,DOG\nDXG\nCAT\nOXX";
+            GameModel.Instance.dotLayoutLoad = "CAT,DOG\nXXX\nDXG\nCAT\nOXX";
             Assert.Contains("event: hint ready", game.Do("scene WordGame"));
             var printed = game.Do("drag 0,1 1,1 2,1");
             Assert.Contains("event: no word found", printed);

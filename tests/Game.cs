@@ -15,8 +15,8 @@ using Xunit;
 /// </summary>
 public sealed class Game : IDisposable
 {
-    // Drags that solve the first two Animals levels, word by word.
-    public static readonly string[] Animals1 = { "drag 0,2 1,2 1,1", "drag 2,0 2,1 2,2", "drag 1,0 0,0 0,1" };
+    // Drags that solve the first two Animals levels, word by word; the hidden rows' tiles fall into the square.
+    public static readonly string[] Animals1 = { "drag 0,2 1,2 1,1", "drag 2,0 2,1 2,2", "drag 1,0 0,0 0,1", "drag 0,0 1,0 2,0" };
     public static readonly string[] Animals2 = { "drag 1,2 0,2 0,1", "drag 0,1 0,0 1,0 2,0", "drag 1,1 1,0 2,0 2,1 2,2" };
 
     public readonly Player Player = new Player();
@@ -54,8 +54,17 @@ public sealed class Game : IDisposable
         Engine.Boot();
     }
 
-    /// <summary>Runs the commands and gives back what the game printed since the last call.</summary>
+    /// <summary>Runs the commands and gives back what the game printed since the last call; an error the game
+    /// printed, such as a script's exception, fails the test.</summary>
     public string Do(params string[] commands)
+    {
+        string printed = DoExpectingError(commands);
+        Assert.DoesNotMatch("(?m)^error:", printed);
+        return printed;
+    }
+
+    /// <summary>Runs the commands and gives back what the game printed since the last call, errors included.</summary>
+    public string DoExpectingError(params string[] commands)
     {
         foreach (var command in commands) Player.Run(command);
         string printed = output.ToString();

@@ -19,9 +19,9 @@ public class ProgressTests
             var model = GameModel.Instance;
             int tenths = model.GetScore("Animals", "1");
             Assert.True(model.IsCompleted("Animals", "1"));
-            Assert.InRange(tenths, 50, 90);
-            // 23 letters in the level's text: points are ceil(23^2 / seconds).
-            Assert.InRange(model.LastPointsWon, Mathf.CeilToInt(529 / (tenths / 10f + .05f)), Mathf.CeilToInt(529 / (tenths / 10f - .05f)));
+            Assert.InRange(tenths, 70, 110);
+            // 31 letters in the level's text: points are ceil(31^2 / seconds).
+            Assert.InRange(model.LastPointsWon, Mathf.CeilToInt(961 / (tenths / 10f + .05f)), Mathf.CeilToInt(961 / (tenths / 10f - .05f)));
             Assert.Equal(model.LastPointsWon, model.GetCumulativeScore(0, false));
             Assert.Equal(1, model.CountCompleted("Animals", model.puzzleList));
             Assert.False(model.NoneCompleted());
@@ -101,7 +101,7 @@ public class ProgressTests
             Assert.Contains("leaderboard LEADERBOARD_SINGLE_ID shown", game.Do("tap Leaderboard"));
             var printed = game.Do("tap Level3");
             Assert.Contains("analytics: ui StartLevel Animals 2", printed);
-            Assert.Contains("event: puzzle started: 3 ZEBRA, LION, DUCK, YAK", printed);
+            Assert.Contains("event: puzzle started: 3 WOLF, ZEBRA, LION, DUCK, YAK", printed);
             game.Do("scene LevelSelect", "tap Animals", "key Escape");
             Assert.Contains("SelectCategoryTitle: Select a category", game.Show());
             game.Do("tap Back");

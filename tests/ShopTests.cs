@@ -61,7 +61,7 @@ public class ShopTests
             game.Do("tap WatchAd");
             Assert.DoesNotContain("ThanksText", game.Show());
             Advertisement.viewerResult = ShowResult.Failed;
-            game.Do("tap WatchAd");
+            Assert.Contains("error: The ad failed to be shown.", game.DoExpectingError("tap WatchAd"));
             Assert.Contains("AdErrorText: No ad is available right now.", game.Show());
             Assert.Equal(20, GameModel.Instance.Hints);
             Advertisement.videoReady = false;
