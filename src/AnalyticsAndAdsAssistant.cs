@@ -32,6 +32,10 @@ public class AnalyticsAndAdsAssistant : MonoBehaviour
 
     private void Inter_OnAdClosed(object sender, EventArgs e)
     {
+        // An interstitial is shown once, so the closed one is destroyed and a new one loads.
+        inter.Destroy();
+        inter = new InterstitialAd(_adUnitId);
+        inter.OnAdClosed += Inter_OnAdClosed;
         LoadAd();
     }
 

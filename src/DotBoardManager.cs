@@ -215,10 +215,10 @@ public class DotBoardManager : MonoBehaviour
     {
         if (GameModel.Instance.Hints > 0)
         {
-            GameModel.Instance.Hints--;
             var coord = model.GetFoundWordCoordinates();
             if (coord == null)
                 return;
+            GameModel.Instance.Hints--;
             Timing.RunCoroutine(HintRoutine(coord));
         }
     }
@@ -356,7 +356,7 @@ public class DotBoardManager : MonoBehaviour
             int i = Array.IndexOf(words, word);
             // Containers hold the words in reverse order, so word i sits in container words.Length
             // - i - 1. With 4 words, word 0 is container 3.
-            if (i < wordContainers.Length)
+            if (words.Length - i - 1 < wordContainers.Length)
             {
                 if (wordContainers[words.Length - i - 1].isActiveAndEnabled)
                     wordContainers[words.Length - i - 1].Discovered();

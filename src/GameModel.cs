@@ -228,7 +228,8 @@ public class GameModel : MonoBehaviour {
             pointsWon += PlayerPrefs.GetInt(key, 0);
             PlayerPrefs.SetInt(key, pointsWon);
 
-            PlayGamesAssistant.main.SubmitTotalScore(pointsWon, width, multiMode);
+            if (PlayGamesAssistant.main != null)
+                PlayGamesAssistant.main.SubmitTotalScore(pointsWon, width, multiMode);
         }
 
         if (puzzleCategory != "test") //tutorial levels not counted for achivements and stuff
@@ -377,6 +378,7 @@ public class GameModel : MonoBehaviour {
                     currentwait += (int)HINT_REPLENISH_INTERVAL;
                     tofill--;
                 }
+                n = currentwait;
             }
             // One interval is added for each missing hint after the next one; for example, 3
             // missing with 100 s to go gives 100 + 2*600 = 1300 s.

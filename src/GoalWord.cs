@@ -35,7 +35,8 @@ public class GoalWord : MonoBehaviour {
 	public void ShowWord(string word, int letterCount = -1){		
 		this.myWord = word;
 		// This centres the word among the containers; odd leftovers are handled by AdjustPosition.
-		int sIndex = (letterContainers.Length - word.Length) / 2;
+		// A word longer than the containers starts at the first one.
+		int sIndex = Mathf.Max (0, (letterContainers.Length - word.Length) / 2);
 		int i = 0;
 		if (letterCount == -1)
 			letterCount = word.Length;
@@ -58,6 +59,7 @@ public class GoalWord : MonoBehaviour {
 						if (i >= letterCount) {
 							s.sprite = null;
 						} else {
+							s.sprite = null;
 							for (int j = 0; j < letterSprites.Length; j++) {
 								// Sprites are matched on the first character of the sprite name,
 								// so each sprite name has to start with its letter.

@@ -47,6 +47,7 @@ public class LevelListItem : MonoBehaviour {
 		
 		// Returns true when the level is completed, which the caller uses to find the first
 		// unfinished one.
+		button.onClick.RemoveListener(ButtonClicked);
 		button.onClick.AddListener(ButtonClicked);
 		fadePanelAnimator = fadePanelA;
 		return done;

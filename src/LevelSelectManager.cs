@@ -113,7 +113,8 @@ public class LevelSelectManager : MonoBehaviour {
 
 	public void Leaderboard() {
 		AudioAssistant.Shot("click");
-        PlayGamesAssistant.main.ShowSingleLeadersUi();
+        if (PlayGamesAssistant.main != null)
+            PlayGamesAssistant.main.ShowSingleLeadersUi();
 		AnalyticsAndAdsAssistant.main.LogUIEvent("Leaderboards","Single",0);
 	}
 

@@ -45,17 +45,21 @@ public class PurchaseManager : MonoBehaviour, IStoreListener {
                 resultCallback = HandleShowResult
             };
             Advertisement.Show(string.Empty, options); //Default placement
-            AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "VideoStart", 0);
+            if (AnalyticsAndAdsAssistant.main != null)
+                AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "VideoStart", 0);
         }
         else if (interstitial.IsLoaded()){
-            AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "InterStart", 0);
+            if (AnalyticsAndAdsAssistant.main != null)
+                AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "InterStart", 0);
             interstitial.Show();
         }
         else if(adError != null) {
-            AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "ErrorStart", 0);
+            if (AnalyticsAndAdsAssistant.main != null)
+                AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "ErrorStart", 0);
             adError.SetActive(true);
         } else {
-            AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "Nothing", 0);
+            if (AnalyticsAndAdsAssistant.main != null)
+                AnalyticsAndAdsAssistant.main.LogAdEvent("HintAd", "Nothing", 0);
         }
     }
 
@@ -302,6 +306,9 @@ public class PurchaseManager : MonoBehaviour, IStoreListener {
     }
 
     private void AdClosed(System.Object sender, System.EventArgs e) {
+        interstitial.Destroy();
+        interstitial = new InterstitialAd(adUnitId);
+        interstitial.OnAdClosed += AdClosed;
         NewInterstitial();
         GameModel.Instance.Hints += 5;
         thanks.SetActive(true);
@@ -327,14 +334,16 @@ public class PurchaseManager : MonoBehaviour, IStoreListener {
         switch (result)
         {
             case ShowResult.Finished:
-                AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Success", 0);
+                if (AnalyticsAndAdsAssistant.main != null)
+                    AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Success", 0);
                 UnityEngine.Debug.Log("The ad was successfully shown.");
                 //give hints
                 GameModel.Instance.Hints += 5;
                 thanks.SetActive(true);
                 break;
             case ShowResult.Skipped:
-                AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Skipped", 0);
+                if (AnalyticsAndAdsAssistant.main != null)
+                    AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Skipped", 0);
                 UnityEngine.Debug.Log("The ad was skipped before reaching the end.");
                 break;
             case ShowResult.Failed:
@@ -342,7 +351,8 @@ public class PurchaseManager : MonoBehaviour, IStoreListener {
                     adError.SetActive(true);
                 }
 
-                AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Failed", 0);
+                if (AnalyticsAndAdsAssistant.main != null)
+                    AnalyticsAndAdsAssistant.main.LogGameEvent("HintAd", "Failed", 0);
                 UnityEngine.Debug.LogError("The ad failed to be shown.");
                 break;
         }

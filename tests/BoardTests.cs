@@ -63,6 +63,13 @@ public class BoardTests
             var screen = game.Show().Split('\n');
             Assert.Equal(new[] { ".AAACO.", "-------", ".TDLOIR", "VICHANA", "MERELTT", "WOMOTDI", "SOEPADA" }, screen.Skip(6).Take(7));
             Assert.Equal(new[] { "word: LAWSUIT", "word: M_______" }, screen.Skip(15).Take(2));
+            // Nine words for eight goal containers, the last listed longer than a container's 14 slots.
+            GameModel.Instance.dotLayoutLoad = "CAT,DOG,HEN,PIG,COW,YAK,EMU,OWL,ABCDEFGHIJKLMNOP\nXXX\nXXX\nCAT\nXXX";
+            var printed = game.DoExpectingError("tap Restart", "drag 0,1 1,1 2,1");
+            Assert.Contains("error: NOT ENOUGH LETTER CONTAINERS!", printed);
+            Assert.DoesNotContain("Exception", printed);
+            Assert.Equal(new[] { "CAT" }, Game.Find<DotBoardManager>().GetWordsFound());
+            Assert.Contains("word: A_____________\n", game.Show());
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,11 @@ public class ProgressTests
             model.OverrideLanguage("German");
             game.Do("tap Restart");
             Assert.Contains("achievement unlocked: ACHIEVEMENT_LANGUAGES_ID", game.Do(Game.Animals1));
+            // With no games service helper set, a win is still counted.
+            PlayGamesAssistant.main = null;
+            game.Do("tap Restart");
+            game.Do(Game.Animals1);
+            Assert.Equal(2, PlayerPrefs.GetInt("total_completed_German"));
         }
     }
 
@@ -99,7 +105,8 @@ public class ProgressTests
             Assert.Contains("Level4Design: TRRA / UKER / SATL / NEEB", screen);
             Assert.Equal(.75f, Game.Find<LevelSelectManager>().levelList.normalizedPosition.y);
             Assert.Contains("leaderboard LEADERBOARD_SINGLE_ID shown", game.Do("tap Leaderboard"));
-            var printed = game.Do("tap Level3");
+            var printed = game.Do("key Escape", "tap Animals", "tap Level3");
+            Assert.Single(Regex.Matches(printed, "StartLevel"));
             Assert.Contains("analytics: ui StartLevel Animals 2", printed);
             Assert.Contains("event: puzzle started: 3 WOLF, ZEBRA, LION, DUCK, YAK", printed);
             game.Do("scene LevelSelect", "tap Animals", "key Escape");

@@ -68,6 +68,8 @@ public class ShopTests
             Assert.Contains("interstitial ad: YOUR_AD_UNIT_ID", game.Do("tap WatchAd"));
             Assert.Equal(25, GameModel.Instance.Hints);
             Assert.Contains("ThanksText: Thank you!", game.Show());
+            Assert.Contains("interstitial ad: YOUR_AD_UNIT_ID", game.Do("tap WatchAd"));
+            Assert.Equal(30, GameModel.Instance.Hints);
         }
     }
 
@@ -83,6 +85,8 @@ public class ShopTests
             Assert.Contains("interstitial ad: ADMOB_INTERSTITIAL_UNIT_ID", printed);
             Assert.Contains("analytics: ad interstitial show 0", printed);
             Assert.DoesNotContain("interstitial ad", game.Do("tap Next"));
+            game.Do("wait 120");
+            Assert.Contains("interstitial ad: ADMOB_INTERSTITIAL_UNIT_ID", game.Do("tap Next"));
             game.Restart();
             PlayerPrefs.SetInt("megvette", 1);
             game.Do("scene WordGame", "wait 121");

@@ -52,10 +52,11 @@ namespace GoogleMobileAds.Api
         }
     }
 
+    /// <summary>An ad is shown once: after that, or once destroyed, it loads no other.</summary>
     public class InterstitialAd
     {
         readonly string unitId;
-        bool loaded;
+        bool loaded, used;
 
         public event EventHandler<EventArgs> OnAdClosed;
 
@@ -64,7 +65,7 @@ namespace GoogleMobileAds.Api
             unitId = adUnitId;
         }
 
-        public void LoadAd(AdRequest request) { loaded = true; }
+        public void LoadAd(AdRequest request) { loaded = !used; }
 
         public bool IsLoaded() { return loaded; }
 
@@ -72,9 +73,12 @@ namespace GoogleMobileAds.Api
         public void Show()
         {
             loaded = false;
+            used = true;
             Console.WriteLine("interstitial ad: " + unitId);
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
+
+        public void Destroy() { loaded = false; used = true; }
     }
 }
 

@@ -74,6 +74,8 @@ namespace UnityEngine
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
         public static int Abs(int value) { return Math.Abs(value); }
+
+        public static int Max(int a, int b) { return Math.Max(a, b); }
     }
 
     public static class Random
