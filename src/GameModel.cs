@@ -352,21 +352,21 @@ public class GameModel : MonoBehaviour {
         SaveData();
     }
 
-    int SecondsTillFullLives()
+    int SecondsTillFullHints()
     {
         int n = 0;
-        int lives = hintCount;
+        int hints = hintCount;
         //mÁSODPERCEK AMÍG TELE LESZ
-        if (lives < HINT_MAX)
+        if (hints < HINT_MAX)
         {
             float nextReplenish = lastHintUse + HINT_REPLENISH_INTERVAL;
             double timeNow = (TimeZoneInfo.ConvertTimeToUtc(DateTime.Now) - new DateTime(2016, 1, 1)).TotalSeconds;
             // A stored value of -1 means no hint has been spent yet, so one interval from now is
             // assumed.
             if (nextReplenish < 0)
-                nextReplenish = (float)(timeNow + 600); //in case of first run
+                nextReplenish = (float)(timeNow + HINT_REPLENISH_INTERVAL); //in case of first run
             int currentwait = (int)Math.Ceiling(nextReplenish - timeNow);
-            int tofill = HINT_MAX - lives;
+            int tofill = HINT_MAX - hints;
             if (currentwait > 0)
                 n = currentwait;
             else
@@ -394,7 +394,7 @@ public class GameModel : MonoBehaviour {
 
     void SetNotification()
     {
-        int timetofull = SecondsTillFullLives();
+        int timetofull = SecondsTillFullHints();
         // No notification is scheduled when the stock is already full.
         if (timetofull > 0)
         {
