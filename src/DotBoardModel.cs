@@ -48,7 +48,7 @@ public class DotBoardModel : MonoBehaviour {
 				// "0" asks for a random letter and a space becomes the '0' marker for an empty
 				// cell, the same marker the word search uses for used cells.
 				if (c == "0") {
-					board[x, i] = (char)(lettersAvailable[Mathf.FloorToInt(UnityEngine.Random.Range(0, lettersAvailable.Length))]);
+					board[x, i] = lettersAvailable[Mathf.FloorToInt(UnityEngine.Random.Range(0, lettersAvailable.Length))];
 				} else if (c == " ") {					
 					board[x, i] = '0';
 				} else if (lettersAvailable.Contains(c)) {
@@ -105,7 +105,7 @@ public class DotBoardModel : MonoBehaviour {
 	}
 
 	public void PopState(){
-		board = (char[,])savedStates.Pop ();
+		board = savedStates.Pop ();
 	}
 
 	public bool CanFindOne(List<string> foundWords){

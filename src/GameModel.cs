@@ -158,9 +158,7 @@ public class GameModel : MonoBehaviour {
 
         string key = "total_completed_" + Language;
         int value = PlayerPrefs.GetInt(key, 0);
-        float result = (float)value / (float)max;
-
-        return result;
+        return (float)value / max;
     }
 
     public bool NoneCompleted()
