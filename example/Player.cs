@@ -1,4 +1,4 @@
-// The player's commands, one a line (shared/JOBS.md): scene, tap, drag, wait, key, pause, resume, show. Between
+// The player's commands, one a line: scene, tap, drag, wait, key, pause, resume, show. Between
 // commands the frames run on for a while, so what a command starts has played out before the next.
 using System;
 using System.Globalization;

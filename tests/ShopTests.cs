@@ -123,7 +123,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void ANamedSoundPlaysOncePerMomentAndACombosRaisesThePitch()
+    public void ANamedSoundPlaysOncePerMomentAndAComboRaisesThePitch()
     {
         using (var game = new Game())
         {
