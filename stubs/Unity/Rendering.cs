@@ -56,9 +56,7 @@ namespace UnityEngine
 
     public class LineRenderer : Component
     {
-        readonly Vector3[] positions = new Vector3[2];
-
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public class AudioClip : Object { }
